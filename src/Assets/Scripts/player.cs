@@ -33,7 +33,7 @@ public class player : MonoBehaviour
     private int[] objects = new int[15];
     public int rays_x = 4;
     public int rays_y = 4;
-    public string[] distances = new string[8];
+    public string[] distances = new string[16];
     public int raycast_distance = 20;
     public bool fullscreen = true;
     private Vector3 start_rotation = new Vector3(0,0,0);
