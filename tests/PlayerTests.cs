@@ -135,7 +135,7 @@ public class PlayerTests
         p.transform.position = new Vector3(0, 1, 26);
         Send(p, agent, "foward");
         Frames(60);
-        Assert.Equal("\"recompensa\":300}", Report(agent)[^17..]);
+        Assert.EndsWith("\"recompensa\":300}", Report(agent));
     }
 
     [Fact]
