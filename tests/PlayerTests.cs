@@ -117,8 +117,7 @@ public class PlayerTests
     public void FallingToTheFloorRespawnsWithMinus100AndTheFinishWith300()
     {
         int port = FreePort();
-        var hud = Load(port);
-        var p = Player(hud);
+        var p = Player(Load(port));
         var agent = Agent(port);
         Report(agent);
         p.transform.position = new Vector3(3, 1, 4);
