@@ -86,6 +86,11 @@ public class PlayerTests
 
         Send(p, agent, "hello");
         Assert.Equal(0, agent.Read(new byte[1024]));
+
+        agent = Agent(port);
+        Send(p, agent, "right");
+        p.transform.position = new Vector3(20, 30, 0);
+        Assert.Matches("^\\{\"estado\":\"0b00000[01]{2}\",\"recompensa\":1\\}$", Report(agent));
     }
 
     [Fact]

@@ -322,7 +322,7 @@ void RotateLeft()
 
         string state="";
         
-        state+=Convert.ToString(int.Parse(GetPlataform(false)),2).PadLeft(5, '0');
+        state+=Convert.ToString(int.TryParse(GetPlataform(false), out int id) ? id : 0,2).PadLeft(5, '0');
 
 
         float yRotation = transform.eulerAngles.y;
@@ -596,6 +596,7 @@ void RotateLeft()
 						
             while (true)
             {
+                try {
                 using (connectedTcpClient = tcpListener.AcceptTcpClient())
                 {
                     using (NetworkStream stream = connectedTcpClient.GetStream()) {
@@ -649,6 +650,7 @@ void RotateLeft()
                         }
                     }
                 }
+                } catch (System.IO.IOException) {} catch (ObjectDisposedException) {}
             }  
         }
 		catch (SocketException socketException) 
